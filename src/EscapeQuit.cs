@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class EscapeQuit
+{
+    public static void ExitGame()
+    {
+        Application.Quit();
+    }
+}
