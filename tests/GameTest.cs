@@ -20,6 +20,19 @@ public abstract class GameTest : IDisposable
         Engine.Logged += Log.Add;
     }
 
+    /// <summary>Starts the program as a player does: MenuScene loaded, its first frame run.</summary>
+    protected void Play() { Host.Start(); }
+
+    /// <summary>Types the commands into the host; returns what they print.</summary>
+    protected string Run(params string[] commands)
+    {
+        var output = "";
+        foreach (var command in commands) output += Host.Run(command);
+        return output;
+    }
+
+    protected static bool Active(string name) { return GameObject.Find(name) != null; }
+
     public void Dispose()
     {
         Engine.Logged -= Log.Add;

@@ -114,15 +114,17 @@ namespace UnityEngine
     public class WWW
     {
         static readonly System.Net.Http.HttpClient s_client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        readonly Task task;
+        internal readonly Task task;
+        internal bool delivered;
         public string error { get; private set; }
         public string text { get; private set; }
-        public bool isDone { get { return task.IsCompleted; } }
+        /// <summary>True once the host has waited for the answer (see Engine.AwaitRequests).</summary>
+        public bool isDone { get { return delivered; } }
 
         public WWW(string url, byte[] postData)
         {
             task = Post(url, postData);
-            lock (Engine.requests) Engine.requests.Add(task);
+            lock (Engine.requests) Engine.requests.Add(this);
         }
 
         async Task Post(string url, byte[] postData)
@@ -143,14 +145,26 @@ namespace UnityEngine
 
     public static partial class Engine
     {
-        internal static readonly List<Task> requests = new List<Task>();
+        internal static readonly List<WWW> requests = new List<WWW>();
 
-        /// <summary>Blocks until every WWW request in flight has its answer (or the timeout passes).</summary>
+        /// <summary>
+        /// Blocks until every WWW request in flight has its answer (or the timeout passes) and hands
+        /// the answers to the game: a reply reaches the game only while time passes.
+        /// </summary>
         public static void AwaitRequests(TimeSpan timeout)
         {
-            Task[] open;
-            lock (requests) { requests.RemoveAll(t => t.IsCompleted); open = requests.ToArray(); }
-            if (open.Length > 0) Task.WaitAll(open, timeout);
+            WWW[] open;
+            lock (requests) { open = requests.ToArray(); requests.Clear(); }
+            if (open.Length > 0) Task.WaitAll(open.Select(w => w.task).ToArray(), timeout);
+            foreach (var w in open)
+                if (w.task.IsCompleted) w.delivered = true;
+                else lock (requests) requests.Add(w);
+        }
+
+        /// <summary>Every live component of type T in the loaded scenes.</summary>
+        public static IEnumerable<T> Components<T>() where T : Component
+        {
+            return SceneObjects().SelectMany(g => g.GetComponents<T>()).Where(c => c != null).ToList();
         }
     }
 

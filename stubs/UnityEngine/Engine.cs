@@ -254,6 +254,7 @@ namespace UnityEngine
             destroys.Clear();
             keysQueued.Clear();
             guiClicks.Clear();
+            lock (requests) requests.Clear();
             pendingLevel = null;
             pendingAsync = null;
             loadedLevelName = null;
