@@ -29,6 +29,7 @@ public static class Host
     {
         Engine.Scenes["MenuScene"] = Scenes.Menu;
         Engine.Scenes["LoadingScene"] = Scenes.Loading;
+        Engine.Scenes["BattleScene"] = Scenes.Battle;
         Engine.Scenes["TableTest"] = Scenes.TableTest;
         Engine.LoadLevel("MenuScene");
         Engine.Frame();

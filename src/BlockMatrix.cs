@@ -1531,6 +1531,7 @@ public class BlockMatrix : MonoBehaviour
                 items[block.x, block.y] = block.block;
                 BeadsState(block.x,block.y);
             }
+            UserData.Instance.BlockMatrix = null;
             ifControl = true;
         }
         else

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,8 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(folder);
         PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
         Engine.Reset();
+        BlockMatrix.ifGoldWindow = BlockMatrix.ifshock = GameManager.ifUploadData = NetworkingShow.isQuit = false;
+        BottomBar.CountClick = 0;
         Engine.Logged += Log.Add;
     }
 
@@ -32,6 +35,35 @@ public abstract class GameTest : IDisposable
     }
 
     protected static bool Active(string name) { return GameObject.Find(name) != null; }
+
+    protected static string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
+
+    /// <summary>Saves a game as the pause window does; rows are given top first, one letter a tile.</summary>
+    protected static void SaveBoard(int level, int score, params string[] rows)
+    {
+        var tiles = new List<BlockItemInfo>();
+        for (int i = 0; i < rows.Length; i++)
+            for (int col = 0; col < rows[i].Length; col++)
+                if (rows[i][col] != '.')
+                    tiles.Add(new BlockItemInfo { tag = Array.Find(Scenes.Kinds, k => k[0] == rows[i][col]), x = rows.Length - 1 - i, y = col });
+        UserData.Instance.BlockMatrix = tiles;
+        UserData.Instance.Level = level;
+        UserData.Instance.GetScoreObj = score;
+    }
+
+    /// <summary>The board as `show` prints it, top row first.</summary>
+    protected static string[] Board()
+    {
+        var lines = Host.Show().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        return lines.Skip(lines.Length - 9).ToArray();
+    }
+
+    /// <summary>Starts the program and continues the saved game up to the board.</summary>
+    protected void Continue()
+    {
+        Play();
+        Run("click button_Continue", "wait 2");
+    }
 
     public void Dispose()
     {

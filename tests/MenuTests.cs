@@ -179,7 +179,7 @@ public class ScreenTests : GameTest
         Run("wait 0.5");
         Assert.Contains(GameObject.Find("ItemBounce").transform.Cast<Transform>(), t => t.localPosition.y > 0);
         Run("wait 1");
-        Assert.Contains(Log, l => l.Contains("'BattleScene'"));
+        Assert.Equal("BattleScene", Application.loadedLevelName);
     }
 
     [Fact]
