@@ -31,6 +31,7 @@ public static class Host
         Engine.Scenes["LoadingScene"] = Scenes.Loading;
         Engine.Scenes["BattleScene"] = Scenes.Battle;
         Engine.Scenes["TableTest"] = Scenes.TableTest;
+        Engine.Scenes["HttpTest"] = Scenes.HttpTest;
         Engine.LoadLevel("MenuScene");
         Engine.Frame();
     }

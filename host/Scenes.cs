@@ -224,4 +224,9 @@ public static partial class Scenes
     {
         Node("TableTest").AddComponent<TableTest>();
     }
+
+    public static void HttpTest()
+    {
+        Node("HttpTest").AddComponent<HttpTest>();
+    }
 }

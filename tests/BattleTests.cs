@@ -60,14 +60,6 @@ public class BattleTests : GameTest
         Assert.False(Active("FailShow"));
     }
 
-    void FailLevelThree()
-    {
-        SaveBoard(3, 0, "aap");
-        Continue();
-        Run("tap 0 0", "tap 0 0", "wait 7");
-        Assert.True(Active("FailShow"));
-    }
-
     [Fact]
     public void FailWindowRetryCostsEightGoldAndReplaysTheLevel()
     {

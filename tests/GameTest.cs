@@ -65,6 +65,15 @@ public abstract class GameTest : IDisposable
         Run("click button_Continue", "wait 2");
     }
 
+    /// <summary>Plays level 3 from a saved board to a score of 2000, short of its target.</summary>
+    protected void FailLevelThree()
+    {
+        SaveBoard(3, 0, "aap");
+        Continue();
+        Run("tap 0 0", "tap 0 0", "wait 7");
+        Assert.True(Active("FailShow"));
+    }
+
     public void Dispose()
     {
         Engine.Logged -= Log.Add;

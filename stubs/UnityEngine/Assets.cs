@@ -113,7 +113,7 @@ namespace UnityEngine
 
     public class WWW
     {
-        static readonly System.Net.Http.HttpClient s_client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        static readonly Dictionary<string, System.Net.Http.HttpClient> s_clients = new Dictionary<string, System.Net.Http.HttpClient>();
         internal readonly Task task;
         internal bool delivered;
         public string error { get; private set; }
@@ -127,11 +127,27 @@ namespace UnityEngine
             lock (Engine.requests) Engine.requests.Add(this);
         }
 
+        /// <summary>A client for the http_proxy setting as it is now (read on every request).</summary>
+        static System.Net.Http.HttpClient Client()
+        {
+            var proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY") ?? "";
+            lock (s_clients)
+            {
+                System.Net.Http.HttpClient client;
+                if (!s_clients.TryGetValue(proxy, out client))
+                {
+                    var handler = new System.Net.Http.HttpClientHandler { UseProxy = proxy != "", Proxy = proxy == "" ? null : new System.Net.WebProxy(proxy) };
+                    s_clients[proxy] = client = new System.Net.Http.HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+                }
+                return client;
+            }
+        }
+
         async Task Post(string url, byte[] postData)
         {
             try
             {
-                var reply = await s_client.PostAsync(url, new System.Net.Http.ByteArrayContent(postData)).ConfigureAwait(false);
+                var reply = await Client().PostAsync(url, new System.Net.Http.ByteArrayContent(postData)).ConfigureAwait(false);
                 text = await reply.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (!reply.IsSuccessStatusCode) error = (int)reply.StatusCode + " " + reply.ReasonPhrase;
             }
