@@ -33,8 +33,9 @@ public class BattleTests : GameTest
     {
         SaveBoard(1, 0, "aab....l.", "abbpp..lg");
         Continue();
-        Run("tap 0 0");
+        Run("tap 0 0", "wait 0.1");
         Assert.Equal(new[] { "AAb....l.", "Abbpp..lg" }, Board().Skip(7));
+        Assert.NotEqual(-145f, Engine.Components<BlockItem>().First(b => b.BeadsPosition == new Vector2(1, 0)).transform.localPosition.y);
         Assert.Equal("45", Text("LabelPrompts/points"));
         Run("tap 0 0", "wait 1");
         Assert.Equal(new[] { ".b..l....", "bbpplg..." }, Board().Skip(7));
@@ -168,6 +169,26 @@ public class BattleTests : GameTest
         Assert.False(Active("GuideRefresh"));
         Assert.True(UserData.Instance.IsGuide("GuideItemRefresh"));
         Assert.True(BlockMatrix.Instance.ifGuide);
+    }
+
+    [Fact]
+    public void FinishingLevelThreeGivesAReturnAndLevelFourGuidesItAfterTheFirstClear()
+    {
+        SaveBoard(3, 3000, "aap");
+        Continue();
+        Run("tap 0 0", "tap 0 0", "wait 18");
+        Assert.Equal(1, UserData.Instance.ItemReturn);
+        Assert.False(Active("GuideReturn"));
+        var board = Board();
+        var cell = Enumerable.Range(0, 81).Select(i => new[] { i / 9, i % 9 })
+            .First(c => c[1] < 8 && board[8 - c[0]][c[1]] == board[8 - c[0]][c[1] + 1]);
+        var tap = "tap " + cell[0] + " " + cell[1];
+        Run(tap, tap, "wait 1");
+        Assert.True(Active("GuideReturn"));
+        Run("click GuideReturn/UseProp", "wait 1");
+        Assert.Equal(board, Board());
+        Assert.True(UserData.Instance.IsGuide("GuideItemReturn"));
+        Assert.Equal(1, UserData.Instance.ItemReturn);
     }
 
     [Fact]

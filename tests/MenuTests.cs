@@ -201,5 +201,7 @@ public class ScreenTests : GameTest
         Assert.Equal(new[] { 720, 1280 }, new[] { Screen.width, Screen.height });
         Assert.False(Screen.fullScreen);
         Assert.Equal(0.5625f, GameObject.Find("Camera").camera.aspect);
+        Run("wait 0.5");
+        Assert.NotEqual(Vector3.one, GameObject.Find("button_Start").transform.localScale);
     }
 }
