@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(folder);
         PlayerPrefs.FilePath = Path.Combine(folder, "PlayerPrefs.json");
         Engine.Reset();
+        // No server unless a test starts one: requests go to a closed port on this machine.
+        Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:1");
         BlockMatrix.ifGoldWindow = BlockMatrix.ifshock = GameManager.ifUploadData = NetworkingShow.isQuit = false;
         BottomBar.CountClick = 0;
         Engine.Logged += Log.Add;

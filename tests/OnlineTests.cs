@@ -17,7 +17,6 @@ public class OnlineTests : GameTest, IDisposable
 
     void IDisposable.Dispose()
     {
-        Environment.SetEnvironmentVariable("http_proxy", null);
         server.App.StopAsync().Wait();
         Dispose();
     }

@@ -30,7 +30,7 @@ public class UISprite : UIWidget
 
 public class UILabel : UIWidget { public string text = ""; }
 public class UITexture : UIWidget { public Texture mainTexture; }
-public class UI2DSprite : UIWidget { public Sprite sprite2D; }
+public class UI2DSprite : UIWidget { }
 public class UIButton : MonoBehaviour { }
 
 public class UIGrid : MonoBehaviour

@@ -20,7 +20,6 @@ namespace UnityEngine
         public float volume = 1f;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Animation : Behaviour
@@ -57,20 +56,18 @@ namespace UnityEngine
     public class Material : Object
     {
         public int renderQueue = 2000;
-        public Color color = Color.white;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
     }
 
     public class Sprite : Object { }
     public class SpriteRenderer : Renderer { public Sprite sprite; }
     public class Texture : Object { }
-    public class BoxCollider : Component { public Vector3 center; public Vector3 size; }
+    public class BoxCollider : Component { public Vector3 center; }
     public class TextAsset : Object { public string text; }
 
     public static class Resources
@@ -105,7 +102,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
         public static void SetString(string key, string value) { Values[key] = value; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); }
         public static void Save() { File.WriteAllText(s_path, JsonConvert.SerializeObject(Values)); }

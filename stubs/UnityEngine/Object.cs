@@ -119,7 +119,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; }
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { Engine.Register(this); }
 
         internal GameObject(string name, bool unused)
@@ -153,7 +152,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : Component { return components.OfType<T>().FirstOrDefault(c => c != null); }
-        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && c != null); }
         public T[] GetComponents<T>() where T : Component { return components.OfType<T>().ToArray(); }
 
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
@@ -161,13 +159,11 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value = null)
         {
             foreach (var b in components.OfType<MonoBehaviour>().ToList())
                 if (b != null) Engine.Call(b, methodName, value);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public static GameObject Find(string name)
         {
@@ -188,8 +184,6 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public class Component : Object
     {
         internal GameObject go;
@@ -198,13 +192,10 @@ namespace UnityEngine
         public override string name { get { return go.name; } set { go.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public AudioSource audio { get { return go.audio; } }
         public Animation animation { get { return go.animation; } }
         public Renderer renderer { get { return go.renderer; } }
         public Camera camera { get { return go.camera; } }
-        public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
-        public bool CompareTag(string t) { return go.tag == t; }
     }
 
     public class Transform : Component, IEnumerable
@@ -234,9 +225,7 @@ namespace UnityEngine
 
         public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
         public int childCount { get { return children.Count; } }
-        public Transform root { get { return m_parent == null ? this : m_parent.root; } }
         public Transform GetChild(int index) { return children[index]; }
         public Transform FindChild(string name) { return Find(name); }
 

@@ -81,7 +81,7 @@ namespace UnityEngine
         public static float Range(float min, float max) { return min + (float)s_random.NextDouble() * (max - min); }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
