@@ -76,7 +76,7 @@ public abstract class GameTest : IDisposable
         Assert.True(Active("FailShow"));
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Engine.Logged -= Log.Add;
         Engine.Reset();

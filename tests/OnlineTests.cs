@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game against the server stand-in, reached through the http_proxy setting.</summary>
-public class OnlineTests : GameTest, IDisposable
+public class OnlineTests : GameTest
 {
     readonly GameServer server = GameServer.Start(0);
 
@@ -15,10 +15,10 @@ public class OnlineTests : GameTest, IDisposable
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.Port);
     }
 
-    void IDisposable.Dispose()
+    public override void Dispose()
     {
         server.App.StopAsync().Wait();
-        Dispose();
+        base.Dispose();
     }
 
     /// <summary>Another player's score, sent as the game sends it.</summary>

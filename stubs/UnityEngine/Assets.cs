@@ -172,12 +172,6 @@ namespace UnityEngine
                 if (w.task.IsCompleted) w.delivered = true;
                 else lock (requests) requests.Add(w);
         }
-
-        /// <summary>Every live component of type T in the loaded scenes.</summary>
-        public static IEnumerable<T> Components<T>() where T : Component
-        {
-            return SceneObjects().SelectMany(g => g.GetComponents<T>()).Where(c => c != null).ToList();
-        }
     }
 
     public class AndroidJavaObject : IDisposable

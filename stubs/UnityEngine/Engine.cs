@@ -41,6 +41,12 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects() { return scene.Where(g => !g.destroyed).ToList(); }
 
+        /// <summary>Every live component of type T in the loaded scenes.</summary>
+        public static IEnumerable<T> Components<T>() where T : Component
+        {
+            return SceneObjects().SelectMany(g => g.GetComponents<T>()).Where(c => c != null).ToList();
+        }
+
         internal static void Register(GameObject go)
         {
             if (!scene.Contains(go)) scene.Add(go);
@@ -77,7 +83,7 @@ namespace UnityEngine
 
         internal static void Deactivated(GameObject go)
         {
-            foreach (var b in go.components.OfType<MonoBehaviour>()) foreach (var c in b.state.coroutines.ToList()) c.Stop();
+            foreach (var b in go.components.OfType<MonoBehaviour>()) b.StopAllCoroutines();
             foreach (Transform child in go.transform) Deactivated(child.gameObject);
         }
 
