@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -21,9 +23,11 @@ public class OnlineTests : GameTest
         base.Dispose();
     }
 
-    /// <summary>Another player's score, sent as the game sends it.</summary>
+    /// <summary>Another player's score, sent as the game sends it from a device of its own.</summary>
     static GALLERA.HttpResponse Send(string cmd, object score)
     {
+        var own = PlayerPrefs.GetString("GX.HttpClient.Uid");
+        PlayerPrefs.DeleteKey("GX.HttpClient.Uid");
         var client = new GX.HttpClient { LoginUrl = Global.HTTP.LoginUrl, GameID = 306, ZoneID = 301 };
         var request = new HttpRequest(cmd, null);
         request["score"] = score;
@@ -32,6 +36,7 @@ public class OnlineTests : GameTest
         send.MoveNext();
         Engine.AwaitRequests(TimeSpan.FromSeconds(10));
         send.MoveNext();
+        PlayerPrefs.SetString("GX.HttpClient.Uid", own);
         return reply;
     }
 
@@ -52,6 +57,30 @@ public class OnlineTests : GameTest
         var backgrounds = Enumerable.Range(0, 3).Select(i => GameObject.Find("MainRolesList/Item" + i + "/uiBlack").GetComponent<UITexture>().mainTexture.name);
         Assert.Equal(new[] { "NormalBackGround", "SpecialBackGround", "NormalBackGround" }, backgrounds);
         Assert.False(Active("ShowInternetBox"));
+
+        // Started again on the same saved data, the player keeps its uid and is listed once.
+        var shown = Restart("click buttonRanking", "wait 1", "show");
+        Assert.Contains("MainRolesList/Item1/Name = " + Global.HTTP.Uid + "\n", shown);
+        Assert.Contains("TopFiveList/Item4/Score = 3000\n", shown);
+    }
+
+    /// <summary>Starts the program anew in a process of its own, in the saved data's folder, and types the commands.</summary>
+    static string Restart(params string[] commands)
+    {
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+        {
+            WorkingDirectory = Path.GetDirectoryName(PlayerPrefs.FilePath),
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+        };
+        using (var host = Process.Start(start))
+        {
+            host.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+            host.StandardInput.Close();
+            var output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output;
+        }
     }
 
     [Fact]

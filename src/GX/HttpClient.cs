@@ -9,14 +9,26 @@ namespace GX
     /// <summary>
     /// Talks to the game server: each request is a POST of
     /// {"gameid":..,"zoneid":..,"uid":"..","cmd":"<name>","data":{..}} to LoginUrl. The uid that the
-    /// first reply gives is kept and sent with every later request.
+    /// first reply gives is kept in the saved data and sent with every later request, in later
+    /// starts too.
     /// </summary>
     public class HttpClient
     {
+        const string UidKey = "GX.HttpClient.Uid";
+
         public string LoginUrl { get; set; }
         public int GameID { get; set; }
         public int ZoneID { get; set; }
-        public string Uid { get; private set; }
+
+        public string Uid
+        {
+            get { return PlayerPrefs.GetString(UidKey); }
+            private set
+            {
+                PlayerPrefs.SetString(UidKey, value);
+                PlayerPrefs.Save();
+            }
+        }
 
         /// <summary>
         /// The request goes out when the coroutine starts; callback, if any, gets the reply.
