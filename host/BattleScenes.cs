@@ -150,7 +150,7 @@ public static partial class Scenes
         top.SmallBar = smallBar;
         top.ShowGetScore = Label("ShowGetScore", bigBar, "0");
         top.Level = Label("Level", bigBar, "1");
-        top.TargetScores = Label("TargetScores", smallBar);
+        top.TargetScores = Label("TargetScores", smallBar, "1000");
         top.Stopbutton = Slider("Stopbutton", topObject, new Vector3(300, 0, 0), new Vector3(200, 0, 0)).AddComponent<UISprite>();
         var leaves = Atlas("leaf", 10);
         top.LeftLeaves = Widget<UISprite>("LeftLeaves", topObject);

@@ -106,11 +106,11 @@ public static class Host
         }
     }
 
-    /// <summary>The loaded scene, every active label and the board, top row first.</summary>
+    /// <summary>The loaded scene, every active label on the screen and the board, top row first.</summary>
     public static string Show()
     {
         var text = new StringBuilder("scene " + Application.loadedLevelName + "\n");
-        foreach (var label in Engine.Components<UILabel>().Where(l => l.gameObject.activeInHierarchy))
+        foreach (var label in Engine.Components<UILabel>().Where(l => l.gameObject.activeInHierarchy && OnScreen(l.transform.position)))
             text.AppendFormat("{0} = {1}\n", Path(label.transform), label.text);
         var tiles = Engine.Components<BlockItem>().Where(b => b.gameObject.activeInHierarchy).ToList();
         if (tiles.Count == 0 && BlockMatrix.Instance == null) return text.ToString();
@@ -126,6 +126,9 @@ public static class Host
         }
         return text.ToString();
     }
+
+    /// <summary>Inside the 720x1280 screen, whose centre is the origin (off-screen windows wait outside it).</summary>
+    static bool OnScreen(Vector3 p) { return Math.Abs(p.x) <= 360 && Math.Abs(p.y) <= 640; }
 
     static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
 }

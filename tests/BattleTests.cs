@@ -15,6 +15,7 @@ public class BattleTests : GameTest
         var tiles = string.Concat(Board());
         Assert.Equal(81, tiles.Length);
         Assert.All(tiles, t => Assert.Contains(t, "abglp"));
+        Assert.Contains("TopBar/SmallBar/TargetScores = 1000\n", Host.Show());
     }
 
     [Fact]

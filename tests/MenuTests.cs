@@ -151,8 +151,10 @@ public class MenuTests : GameTest
     public void GoldStoreStartsPaymentsAndSlidesAway()
     {
         Play();
+        Assert.DoesNotContain("/MenuShopWindow/", Host.Show());
         Run("click PropsButton", "wait 0.5", "click buttonShopJump", "wait 0.5");
         Assert.True(Active("HighCullMask"));
+        Assert.Contains("/MenuShopWindow/RecodeGolds = 20\n", Host.Show());
         Assert.Equal("X 60", GameObject.Find("MenuShopWindow/uiShopGrid/Item0/num").GetComponent<UILabel>().text);
         Run("click MenuShopWindow/uiShopGrid/Item0/moneyType");
         Assert.Contains("Call Payment 60 gold", Log);
@@ -161,6 +163,7 @@ public class MenuTests : GameTest
         Run("click MenuShopWindow/buttonExit", "wait 0.5");
         Assert.False(Active("HighCullMask"));
         Assert.NotEqual(Vector3.zero, MenuShopWindow.MenuShopUI.transform.localPosition);
+        Assert.DoesNotContain("/MenuShopWindow/", Host.Show());
     }
 }
 
