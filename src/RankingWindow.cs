@@ -70,7 +70,7 @@ public class RankingWindow : MonoBehaviour
         PlaySound(soundButton);
 
         // Blocks menu input while the window is open; ExitButton gives it back only after the 0.35
-        // s slide.
+        // s slide, the reply when the window does not open.
         MenuScene.Instance.ifperform = false;
 
         // Offline, no request is sent: only the local high score is shown, labelled as the player,
@@ -120,16 +120,20 @@ public class RankingWindow : MonoBehaviour
         StartCoroutine(Global.HTTP.Send(request, delegate(GALLERA.HttpResponse response)
         {
             #region --------------------判断游戏是否切出 || 执行UI层事务--------------------
-            // A reply that arrives after the game was left is dropped without touching the UI.
+            // A reply that arrives after the game was left is dropped; only menu input comes back.
             if (NetworkingShow.isQuit)
             {
+                MenuScene.Instance.ifperform = true;
                 return;
             }
 
-            // On an error reply the window never slides in and the loading box stays active.
+            // On an error reply the window never slides in: the loading box goes and menu input
+            // comes back.
             if (response.IsError)
             {
                 Debug.Log("网络连接有问题");
+                ShowInternetBox.gameObject.SetActive(false);
+                MenuScene.Instance.ifperform = true;
                 return;
             }
 

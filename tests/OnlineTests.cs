@@ -112,7 +112,9 @@ public class OnlineTests : GameTest
         Run("click buttonRanking", "wait 1");
         Assert.Contains("网络连接有问题", Log);
         Assert.NotEqual(Vector3.zero, RankingWindow.RankingUI.transform.localPosition);
-        Assert.True(Active("ShowInternetBox"));
+        Assert.False(Active("ShowInternetBox"));
+        Run("click button_Start", "wait 0.1");
+        Assert.Equal("LoadingScene", Application.loadedLevelName);
     }
 
     [Fact]
