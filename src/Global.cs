@@ -28,7 +28,7 @@ public class Global : GX.Singleton<Global> {
 			if (s_http == null)
 			{
 				s_http = new GX.HttpClient();
-				s_http.LoginUrl = "http://login.gamestudio.example:7000/httplogin";
+				s_http.LoginUrl = "https://login.gamestudio.example:7000/httplogin";
 				s_http.GameID = 306;
 				s_http.ZoneID = 301;
 			}

@@ -7,7 +7,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game against the server stand-in, reached through the http_proxy setting.</summary>
+/// <summary>The game against the server stand-in, reached through the http_proxy setting, its authority trusted.</summary>
 public class OnlineTests : GameTest
 {
     readonly GameServer server = GameServer.Start(0);
@@ -15,6 +15,7 @@ public class OnlineTests : GameTest
     public OnlineTests()
     {
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.Port);
+        Environment.SetEnvironmentVariable("SSL_CERT_FILE", GameServer.AuthorityFile);
     }
 
     public override void Dispose()
@@ -100,6 +101,11 @@ public class OnlineTests : GameTest
     [Fact]
     public void LeaderboardStaysClosedWithoutAnAnswerOrAfterItsNoticeIsClosed()
     {
+        // Requests go over https: a server whose certificate is not trusted gets nothing.
+        Environment.SetEnvironmentVariable("SSL_CERT_FILE", null);
+        Assert.True(Send("echo", 0).IsError);
+        Assert.Empty(server.Received);
+        Environment.SetEnvironmentVariable("SSL_CERT_FILE", GameServer.AuthorityFile);
         Assert.True(Send("no-such-command", 0).IsError);
         Play();
         Run("click buttonRanking", "click NetworkingShow/buttonExit", "wait 1");

@@ -1,12 +1,14 @@
 // Stand-in for Unity's components and services that hold state only (audio, animation, camera,
 // renderers, textures, collider), for PlayerPrefs (kept in one JSON file), Resources (the JSON
 // tables copied beside the assembly), WWW (a real POST through System.Net.Http, so the standard
-// http_proxy setting applies) and the Android bridge. The bridge stands in for the billing
-// service: a payment is always answered unpaid, "<productId>:false" sent to Global.ShopReturn.
+// http_proxy setting applies, and SSL_CERT_FILE names the authorities trusted for https) and the
+// Android bridge. The bridge stands in for the billing service: a payment is always answered
+// unpaid, "<productId>:false" sent to Global.ShopReturn.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
@@ -123,17 +125,29 @@ namespace UnityEngine
             lock (Engine.requests) Engine.requests.Add(this);
         }
 
-        /// <summary>A client for the http_proxy setting as it is now (read on every request).</summary>
+        /// <summary>
+        /// A client for the http_proxy and SSL_CERT_FILE settings as they are now (read on every
+        /// request). SSL_CERT_FILE, as for OpenSSL, names the authorities that https certificates
+        /// must chain to, in place of the machine's own.
+        /// </summary>
         static System.Net.Http.HttpClient Client()
         {
             var proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY") ?? "";
+            var authorities = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+            var pem = File.Exists(authorities) ? File.ReadAllText(authorities) : "";
             lock (s_clients)
             {
                 System.Net.Http.HttpClient client;
-                if (!s_clients.TryGetValue(proxy, out client))
+                if (!s_clients.TryGetValue(proxy + pem, out client))
                 {
-                    var handler = new System.Net.Http.HttpClientHandler { UseProxy = proxy != "", Proxy = proxy == "" ? null : new System.Net.WebProxy(proxy) };
-                    s_clients[proxy] = client = new System.Net.Http.HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+                    var handler = new System.Net.Http.SocketsHttpHandler { UseProxy = proxy != "", Proxy = proxy == "" ? null : new System.Net.WebProxy(proxy) };
+                    if (pem != "")
+                    {
+                        var policy = new X509ChainPolicy { TrustMode = X509ChainTrustMode.CustomRootTrust, RevocationMode = X509RevocationMode.NoCheck };
+                        policy.CustomTrustStore.ImportFromPem(pem);
+                        handler.SslOptions.CertificateChainPolicy = policy;
+                    }
+                    s_clients[proxy + pem] = client = new System.Net.Http.HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
                 }
                 return client;
             }
