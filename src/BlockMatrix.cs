@@ -640,9 +640,9 @@ public class BlockMatrix : MonoBehaviour
             for (int p = 0; p < items.GetLength(0); p++)
                 for (int q = 0; q < items.GetLength(1); q++)
                 {
-                    // Stops the scan of this row at the first empty cell.
+                    // Empty cells are skipped; a row can have holes where columns differ in height.
                     if (items[p, q] == null)
-                        break;
+                        continue;
 
                     if (ifDestroy[p, q])
                         items[p, q].Sprite.spriteName = "end-" + items[p, q].transform.gameObject.tag;
