@@ -75,7 +75,9 @@ public class ButtonItem : MonoBehaviour
     public void StopButtonAnimation()
     {
         StopAllCoroutines();
-        // Stopping mid-tween would leave a partial scale, so scale is reset to one.
+        // Stopping mid-tween would leave a partial scale, so the tween ends at once and scale is
+        // reset to one.
+        TweenScale.Begin(gameObject, 0f, Vector3.one);
         transform.localScale = Vector3.one;
     }
 
