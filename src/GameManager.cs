@@ -166,10 +166,10 @@ public class GameManager : MonoBehaviour {
         if(!ifAddLevel_1 && ifFail) {
             if(GetScore >= NeedScore) {
                 LevelObj ++;
-                UserData.Instance.Level = LevelObj;
                 if(LevelObj >= 50) {
                     LevelObj = 50;
                 }
+                UserData.Instance.Level = LevelObj;
                 StartCoroutine(Loading());
                 RecodeLastLevelScore = GetScore;
                 extraScore = NeedScore;
