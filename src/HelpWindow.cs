@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Help panel that hides itself and its cull mask on exit and pops slightly when shown.
+/// Help panel that hides itself and its cull mask on exit, giving menu input back, and pops
+/// slightly when shown.
 /// </summary>
 public class HelpWindow : MonoBehaviour 
 {
@@ -24,10 +25,12 @@ public class HelpWindow : MonoBehaviour
 
     private void ExitHelpWindow(GameObject button)
     {
-        audio.clip = soundButton;
-        audio.Play();
+        // The menu's source plays the sound, since this window's own stops when it is hidden.
+        MenuScene.Instance.audio.clip = soundButton;
+        MenuScene.Instance.audio.Play();
         gameObject.SetActive(false);
         cullmask.SetActive(false);
+        MenuScene.Instance.ifperform = true;
     }
 
     //animation

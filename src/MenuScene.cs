@@ -267,10 +267,12 @@ public class MenuScene : MonoBehaviour
 
     private void HelpWindowItem()
     {
+        if (!ifperform) return;
         PlaySound(soundButton);
         HelpWindowBase.SetActive(true);
         CullMask.SetActive(true);
         HelpWindow.Instance.ShowHelpWindow();
+        ifperform = false;
     }
 
     private void PlaySound(AudioClip clip)
