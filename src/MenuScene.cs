@@ -259,6 +259,7 @@ public class MenuScene : MonoBehaviour
 
     private void PropsWindowItem(GameObject button)
     {
+        if (!ifperform) return;
         PlaySound(soundShop);
         MenuPropsWindow.MenuPropsUI.PropsUIClick();
         CullMask.SetActive(true);

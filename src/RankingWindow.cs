@@ -67,6 +67,7 @@ public class RankingWindow : MonoBehaviour
     /// </summary>
     public void ShowRankingWindow(GameObject obj)
     {
+        if (!MenuScene.Instance.ifperform) return;
         PlaySound(soundButton);
 
         // Blocks menu input while the window is open; ExitButton gives it back only after the 0.35
