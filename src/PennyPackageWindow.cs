@@ -30,9 +30,16 @@ public class PennyPackageWindow : MonoBehaviour
         ExitSound.volume = UserData.Instance.Volume;
 		UIEventListener.Get(ExitPennyPackageButton.gameObject).onClick = go => ExitPennyPackage();
         UIEventListener.Get(BuyPennyPackageButton.gameObject).onClick = BuyPennyPackage;
+	}
+
+    /// <summary>
+    /// The light loops start each time the offer is shown, since hiding it stops them.
+    /// </summary>
+    void OnEnable()
+    {
         StartCoroutine(LightBlueAnim());
         StartCoroutine(LightStarAnim());
-	}
+    }
 	
 	// Update is called once per frame
 	void Update () 

@@ -31,6 +31,13 @@ public class ValuePackageWindow : MonoBehaviour
         ExitSound.volume = UserData.Instance.Volume;
         UIEventListener.Get(ExitValuePackageButton.gameObject).onClick = go => {ExitValuePackage();};
         UIEventListener.Get(BuyValuePackageButton.gameObject).onClick = BuyValuePackage;
+    }
+
+    /// <summary>
+    /// The glow and star loops start each time the offer is shown, since hiding it stops them.
+    /// </summary>
+    void OnEnable()
+    {
         StartCoroutine(LightBlueAnim());
         StartCoroutine(LightStarAnim());
     }

@@ -1,6 +1,6 @@
-// Stand-in for the Unity player loop: scenes, Awake/Start/Update/LateUpdate/OnGUI/OnDestroy,
-// coroutines, Invoke and deferred Destroy on a simulated clock of 1/30 s a frame. Engine is the
-// part the host drives; Application, Time, Input, GUI, Screen and Debug are the engine API.
+// Stand-in for the Unity player loop: scenes, Awake/OnEnable/Start/Update/LateUpdate/OnGUI/
+// OnDestroy, coroutines, Invoke and deferred Destroy on a simulated clock of 1/30 s a frame.
+// Engine is the part the host drives; Application, Time, Input, GUI, Screen and Debug are the engine API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,21 +70,30 @@ namespace UnityEngine
             var b = c as MonoBehaviour;
             if (b == null || c.gameObject.asset || !scene.Contains(c.gameObject)) return;
             behaviours.Add(b);
-            if (!building && c.gameObject.activeInHierarchy) Awake(b);
+            if (!building && c.gameObject.activeInHierarchy) Enable(b);
         }
 
         internal static void Activated(GameObject go)
         {
             if (building || go.asset) return;
-            foreach (var b in go.components.OfType<MonoBehaviour>().ToList()) Awake(b);
+            foreach (var b in go.components.OfType<MonoBehaviour>().ToList()) Enable(b);
             foreach (Transform child in go.transform)
                 if (child.gameObject.activeSelf) Activated(child.gameObject);
         }
 
         internal static void Deactivated(GameObject go)
         {
-            foreach (var b in go.components.OfType<MonoBehaviour>()) b.StopAllCoroutines();
+            foreach (var b in go.components.OfType<MonoBehaviour>()) { b.StopAllCoroutines(); b.state.onEnabled = false; }
             foreach (Transform child in go.transform) Deactivated(child.gameObject);
+        }
+
+        /// <summary>Awake on the first activation, then OnEnable once for each activation.</summary>
+        static void Enable(MonoBehaviour b)
+        {
+            Awake(b);
+            if (b.state.onEnabled || b.destroyed || !b.enabled) return;
+            b.state.onEnabled = true;
+            Call(b, "OnEnable", null);
         }
 
         static void Awake(MonoBehaviour b)
@@ -180,7 +189,7 @@ namespace UnityEngine
             finally { building = false; }
             loadedLevelName = name;
             foreach (var b in behaviours.ToList())
-                if (b.gameObject.activeInHierarchy) Awake(b);
+                if (b.gameObject.activeInHierarchy) Enable(b);
         }
 
         internal static void RequestLoad(string name) { pendingLevel = name; }

@@ -253,7 +253,7 @@ namespace UnityEngine
     {
         internal class State
         {
-            public bool awoken, started;
+            public bool awoken, started, onEnabled;
             public readonly List<Coroutine> coroutines = new List<Coroutine>();
             public readonly List<Engine.Invocation> invokes = new List<Engine.Invocation>();
         }
