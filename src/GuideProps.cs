@@ -192,6 +192,8 @@ public class GuideProps : MonoBehaviour {
 
     private IEnumerator RewardItem(int gameLevel) {
         int level = gameLevel - 1;
+        // Only a reward given now makes the level change wait for its animation.
+        delayTime = 0f;
         switch(level) {
         case 5:
             if(!UserData.Instance.IsReward("ItemDestroy")) {
