@@ -71,7 +71,7 @@ public class RankingWindow : MonoBehaviour
         PlaySound(soundButton);
 
         // Blocks menu input while the window is open; ExitButton gives it back only after the 0.35
-        // s slide, the reply when the window does not open.
+        // s slide, or the reply does when the window does not open.
         MenuScene.Instance.ifperform = false;
 
         // Offline, no request is sent: only the local high score is shown, labelled as the player,

@@ -1,6 +1,7 @@
 // Stand-in for the Unity player loop: scenes, Awake/OnEnable/Start/Update/LateUpdate/OnGUI/
 // OnDestroy, coroutines, Invoke and deferred Destroy on a simulated clock of 1/30 s a frame.
-// Engine is the part the host drives; Application, Time, Input, GUI, Screen and Debug are the engine API.
+// Engine is the part the host drives; Application, Time, Input, GUI, Screen and Debug are the
+// engine API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
