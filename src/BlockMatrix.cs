@@ -33,18 +33,18 @@ public class BlockMatrix : MonoBehaviour
     /// </summary>
     private bool[,] ifDestroy;
     /// <summary>
-    /// recodeStep, Recodeneedback and RecodeneedbackCol are parallel lists filled by FallDown: fall
+    /// recodeStep, Recodeneedback and RecodeneedbackRow are parallel lists filled by FallDown: fall
     /// distance, column and landing row of each moved tile. ReturnMoving walks them backwards to
     /// lift tiles back up.
     /// </summary>
     private readonly List<int> recodeStep = new List<int>();
     private readonly List<int> Recodeneedback = new List<int>();
-    private readonly List<int> RecodeneedbackCol = new List<int>();
+    private readonly List<int> RecodeneedbackRow = new List<int>();
     /// <summary>
-    /// Parallel to recodeRightrow: how many columns each column was shifted left by LeftMove.
+    /// Parallel to recodeRightcol: how many columns each column was shifted left by LeftMove.
     /// </summary>
     private readonly List<int> recodeLeftstep = new List<int>();
-    private readonly List<int> recodeRightrow = new List<int>();
+    private readonly List<int> recodeRightcol = new List<int>();
     /// <summary>
     /// Cells of the last cleared group as (row, column), with tags kept in Destroygameoject at the
     /// same index, so DelayAppear can recreate them.
@@ -56,7 +56,7 @@ public class BlockMatrix : MonoBehaviour
     /// Selection from the previous tap, compared with locationObj to detect a second tap on the
     /// same group.
     /// </summary>
-    private readonly List<Vector2> locationObj_1 = new List<Vector2>();
+    private readonly List<Vector2> previousLocationObj = new List<Vector2>();
     /// <summary>
     /// Cells already filled by a preset shape during generation; cleared once Copyfruits has filled
     /// the rest.
@@ -82,7 +82,7 @@ public class BlockMatrix : MonoBehaviour
     /// <summary>
     /// Column index of a fully empty column found by LeftMove; used only while ifOpen is set.
     /// </summary>
-    private int zozo;
+    private int emptyColumn;
     public bool ifAddLevel = true,
         ifGuide = true;
     public bool isdes;
@@ -291,11 +291,11 @@ public class BlockMatrix : MonoBehaviour
         if (num <= 1) return;
 
         //判断多次数组是否相同
-        if (locationObj.Count == locationObj_1.Count)
+        if (locationObj.Count == previousLocationObj.Count)
         {
-            for (int i = 0; i < locationObj_1.Count; i++)
+            for (int i = 0; i < previousLocationObj.Count; i++)
                 for (int j = 0; j < locationObj.Count; j++)
-                    if (locationObj_1[i] == locationObj[j])
+                    if (previousLocationObj[i] == locationObj[j])
                     {
                         countNum++;
                         break;
@@ -304,20 +304,20 @@ public class BlockMatrix : MonoBehaviour
             if (countNum == locationObj.Count)
             {
                 isdes = true;
-                locationObj_1.Clear();
+                previousLocationObj.Clear();
                 ifChange = false;
                 Clickfruitnum = 0;
             }
             else
             {
-                locationObj_1.Clear();
+                previousLocationObj.Clear();
                 ChangeArray();
                 Clickfruitnum = 1;
             }
         }
         else
         {
-            locationObj_1.Clear();
+            previousLocationObj.Clear();
             ChangeArray();
             Clickfruitnum = 1;
         }
@@ -412,32 +412,32 @@ public class BlockMatrix : MonoBehaviour
         // is eventually drawn. An empty board gives zero iterations.
         while (recodeNum.Count < recodeRefreshtag.Count)
         {
-            int mm = Random.Range(0, recodeRefreshtag.Count);
-            if (!recodeNum.Contains(mm))
-                recodeNum.Add(mm);
+            int index = Random.Range(0, recodeRefreshtag.Count);
+            if (!recodeNum.Contains(index))
+                recodeNum.Add(index);
         }
 
         yield return new WaitForSeconds(0.001f);
-        int h = 0, o = 0;
+        int column = 0, row = 0;
         for (int i = 0; i < recodeNum.Count; i++)
         {
-            o = (int)recodeFruitposition[recodeNum[i]].y;
-            h = (int)recodeFruitposition[recodeNum[i]].x;
-            BlockAlphaChange(items[o, h]);
-            iTween.ScaleTo(items[o, h].gameObject, new Vector3(1f, 0.3f, 1f), 1.5f);
+            row = (int)recodeFruitposition[recodeNum[i]].y;
+            column = (int)recodeFruitposition[recodeNum[i]].x;
+            BlockAlphaChange(items[row, column]);
+            iTween.ScaleTo(items[row, column].gameObject, new Vector3(1f, 0.3f, 1f), 1.5f);
             // The old object is destroyed before it is replaced. The inner loop needs each tag to
             // match exactly one CopyObj entry, or the cell is overwritten or left pointing at a
             // destroyed tile.
-            Destroy(items[o, h].gameObject);
+            Destroy(items[row, column].gameObject);
             for (int j = 0; j < CopyObj.Count; j++)
                 if (recodeRefreshtag[i] == CopyObj[j].transform.tag)
                 {
-                    items[o, h] =
+                    items[row, column] =
                         (Instantiate(CopyObj[j].gameObject) as GameObject).GetComponent<BlockItem>();
-                    BeadsState(o, h);
-                    items[o, h].transform.localScale = new Vector3(1f, 0.3f, 1f);
-                    BlockAlphaChange(items[o, h]);
-                    iTween.ScaleTo(items[o, h].gameObject, new Vector3(1f, 1f, 1f), 1.5f);
+                    BeadsState(row, column);
+                    items[row, column].transform.localScale = new Vector3(1f, 0.3f, 1f);
+                    BlockAlphaChange(items[row, column]);
+                    iTween.ScaleTo(items[row, column].gameObject, new Vector3(1f, 1f, 1f), 1.5f);
                 }
         }
 
@@ -462,7 +462,7 @@ public class BlockMatrix : MonoBehaviour
     //记录集数组
     private void ChangeArray()
     {
-        for (int i = 0; i < locationObj.Count; i++) locationObj_1.Add(locationObj[i]);
+        for (int i = 0; i < locationObj.Count; i++) previousLocationObj.Add(locationObj[i]);
     }
 
     private void RecodeReturnData()
@@ -480,30 +480,30 @@ public class BlockMatrix : MonoBehaviour
     /// </summary>
     public void colReturnMove()
     {
-        int value = 0;
+        int row = 0;
         int activecol = 0;
-        for (int i = recodeRightrow.Count - 1; i >= 0; i--)
+        for (int i = recodeRightcol.Count - 1; i >= 0; i--)
         {
-            value = 0;
-            activecol = recodeRightrow[i];
-            for (; value < items.GetLength(0); value++)
+            row = 0;
+            activecol = recodeRightcol[i];
+            for (; row < items.GetLength(0); row++)
                 //判断元素是否为空
-                if (items[value, activecol] != null)
-                    iTween.MoveTo(items[value, activecol].gameObject, iTween.Hash("x", (activecol + recodeLeftstep[i]) * beadswidth + beadswidth / 2 + TopLeft.x,
-                        "y", value * beadsheight + beadsheight / 2 + TopLeft.y, "time", 0.3f,
+                if (items[row, activecol] != null)
+                    iTween.MoveTo(items[row, activecol].gameObject, iTween.Hash("x", (activecol + recodeLeftstep[i]) * beadswidth + beadswidth / 2 + TopLeft.x,
+                        "y", row * beadsheight + beadsheight / 2 + TopLeft.y, "time", 0.3f,
                         "easetype", "easeOutExpo", "islocal", true));
         }
 
-        for (int i = recodeRightrow.Count - 1; i >= 0; i--)
+        for (int i = recodeRightcol.Count - 1; i >= 0; i--)
         {
-            value = 0;
-            activecol = recodeRightrow[i];
-            for (; value < items.GetLength(0); value++)
-                if (items[value, activecol] != null)
+            row = 0;
+            activecol = recodeRightcol[i];
+            for (; row < items.GetLength(0); row++)
+                if (items[row, activecol] != null)
                 {
-                    items[value, activecol + recodeLeftstep[i]] = items[value, activecol];
-                    items[value, activecol].BeadsPosition = new Vector2(value, activecol + recodeLeftstep[i]);
-                    items[value, activecol] = null;
+                    items[row, activecol + recodeLeftstep[i]] = items[row, activecol];
+                    items[row, activecol].BeadsPosition = new Vector2(row, activecol + recodeLeftstep[i]);
+                    items[row, activecol] = null;
                 }
         }
     }
@@ -515,24 +515,24 @@ public class BlockMatrix : MonoBehaviour
     /// </summary>
     public void ReturnMoving()
     {
-        int count = 0;
-        int value = 0;
+        int row = 0;
+        int column = 0;
         for (int i = recodeStep.Count - 1; i >= 0; i--)
         {
-            count = RecodeneedbackCol[i];
-            value = Recodeneedback[i];
-            iTween.MoveTo(items[count, value].gameObject, iTween.Hash("x", value * beadswidth + beadswidth / 2 + TopLeft.x,
-                "y", (count + recodeStep[i]) * beadsheight + beadsheight / 2 + TopLeft.y, "time", 0.3f,
+            row = RecodeneedbackRow[i];
+            column = Recodeneedback[i];
+            iTween.MoveTo(items[row, column].gameObject, iTween.Hash("x", column * beadswidth + beadswidth / 2 + TopLeft.x,
+                "y", (row + recodeStep[i]) * beadsheight + beadsheight / 2 + TopLeft.y, "time", 0.3f,
                 "easetype", "easeOutExpo", "islocal", true));
         }
 
         for (int i = recodeStep.Count - 1; i >= 0; i--)
         {
-            count = RecodeneedbackCol[i];
-            value = Recodeneedback[i];
-            items[count + recodeStep[i], value] = items[count, value];
-            items[count, value].BeadsPosition = new Vector2(count + recodeStep[i], value);
-            items[count, value] = null;
+            row = RecodeneedbackRow[i];
+            column = Recodeneedback[i];
+            items[row + recodeStep[i], column] = items[row, column];
+            items[row, column].BeadsPosition = new Vector2(row + recodeStep[i], column);
+            items[row, column] = null;
         }
 
         StartCoroutine(DelayAppear());
@@ -592,9 +592,9 @@ public class BlockMatrix : MonoBehaviour
         Destroygameoject.Clear();
         recodeStep.Clear();
         Recodeneedback.Clear();
-        RecodeneedbackCol.Clear();
+        RecodeneedbackRow.Clear();
         recodeLeftstep.Clear();
-        recodeRightrow.Clear();
+        recodeRightcol.Clear();
     }
 
     /// <summary>
@@ -879,7 +879,7 @@ public class BlockMatrix : MonoBehaviour
                         ifsound = true;
                         recodeStep.Add(num);
                         Recodeneedback.Add(j);
-                        RecodeneedbackCol.Add(i - num);
+                        RecodeneedbackRow.Add(i - num);
                     }
                 }
                 else
@@ -942,9 +942,9 @@ public class BlockMatrix : MonoBehaviour
                     if (col > 0)
                     {
                         // for finding position
-                        if (recodeRightrow.Contains(j - col)) continue;
+                        if (recodeRightcol.Contains(j - col)) continue;
                         recodeLeftstep.Add(col);
-                        recodeRightrow.Add(j - col);
+                        recodeRightcol.Add(j - col);
                     }
                 }
         }
@@ -961,7 +961,7 @@ public class BlockMatrix : MonoBehaviour
                     num++;
                     if (num == items.GetLength(0))
                     {
-                        zozo = j;
+                        emptyColumn = j;
                         ifOpen = true;
                     }
                 }
@@ -969,7 +969,7 @@ public class BlockMatrix : MonoBehaviour
                 if (ifOpen)
                 {
                     for (int p = 0; p < items.GetLength(0); p++)
-                        for (int q = zozo; q < items.GetLength(1); q++)
+                        for (int q = emptyColumn; q < items.GetLength(1); q++)
                         {
                             replace = q;
                             if (replace + 1 < items.GetLength(1))
@@ -983,7 +983,7 @@ public class BlockMatrix : MonoBehaviour
                         }
 
                     ifOpen = false;
-                    zozo = 0;
+                    emptyColumn = 0;
                 }
             }
         }

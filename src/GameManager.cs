@@ -15,7 +15,7 @@ public class GameManager : MonoBehaviour {
     private int divideScore;
     private int barscore;
     private bool ifAddScore = true;
-    private bool ifAddLevel_1 = true;
+    private bool ifAddLevel = true;
 
     public AudioClip soundWin;
     public AudioClip soundFail;
@@ -158,12 +158,12 @@ public class GameManager : MonoBehaviour {
     //切关时处理判断
     private void ChangeScore() {
         GetScore = BlockMatrix.Instance.ScoreObj;
-        ifAddLevel_1 = BlockMatrix.Instance.ifAddLevel;
+        ifAddLevel = BlockMatrix.Instance.ifAddLevel;
         if(ifAddScore) {
             NeedScore = table.TableLevel.GetScore(LevelObj);
             ifAddScore = false;
         }
-        if(!ifAddLevel_1 && ifFail) {
+        if(!ifAddLevel && ifFail) {
             if(GetScore >= NeedScore) {
                 LevelObj ++;
                 if(LevelObj >= 50) {

@@ -43,9 +43,9 @@ public class LoadingScene : MonoBehaviour
         // Assumes ItemBounce has at least five children. Each one is first reset to y = 0.
         for (int i = 0; i < 5; i++)
         {
-            Vector3 position1 = ItemBounce.GetChild(i).transform.localPosition;
-            position1.y = 0;
-            ItemBounce.GetChild(i).transform.localPosition = position1;
+            Vector3 startPosition = ItemBounce.GetChild(i).transform.localPosition;
+            startPosition.y = 0;
+            ItemBounce.GetChild(i).transform.localPosition = startPosition;
         }
         while (true)
         {

@@ -87,15 +87,15 @@ public class ValuePackageWindow : MonoBehaviour
     {
         while (true)
         {
-            TweenAlpha ta1 = UITweener.Begin<TweenAlpha>(LightBlue.gameObject, 1.0f);
-            ta1.enabled = true;
-            ta1.from = 0;
-            ta1.to = 1;
+            TweenAlpha ta = UITweener.Begin<TweenAlpha>(LightBlue.gameObject, 1.0f);
+            ta.enabled = true;
+            ta.from = 0;
+            ta.to = 1;
             yield return new WaitForSeconds(1.0f);
-            ta1 = UITweener.Begin<TweenAlpha>(LightBlue.gameObject, 1.0f);
-            ta1.enabled = true;
-            ta1.from = 1;
-            ta1.to = 0;
+            ta = UITweener.Begin<TweenAlpha>(LightBlue.gameObject, 1.0f);
+            ta.enabled = true;
+            ta.from = 1;
+            ta.to = 0;
             yield return new WaitForSeconds(1.0f);
         }
     }
@@ -108,33 +108,33 @@ public class ValuePackageWindow : MonoBehaviour
     {
         while (true)
         {
-            TweenAlpha ta2 = UITweener.Begin<TweenAlpha>(LightStarOne.gameObject, 0.3f);
-            ta2.enabled = true;
-            ta2.from = 0;
-            ta2.to = 1;
-            TweenRotation tr1 = UITweener.Begin<TweenRotation>(LightStarOne.gameObject, 0.6f);
-            tr1.enabled = true;
-            tr1.from = new Vector3(0, 0, 0);
-            tr1.to = new Vector3(0, 0, 30);
+            TweenAlpha starOneAlpha = UITweener.Begin<TweenAlpha>(LightStarOne.gameObject, 0.3f);
+            starOneAlpha.enabled = true;
+            starOneAlpha.from = 0;
+            starOneAlpha.to = 1;
+            TweenRotation starOneRotation = UITweener.Begin<TweenRotation>(LightStarOne.gameObject, 0.6f);
+            starOneRotation.enabled = true;
+            starOneRotation.from = new Vector3(0, 0, 0);
+            starOneRotation.to = new Vector3(0, 0, 30);
             yield return new WaitForSeconds(0.3f);
-            ta2 = UITweener.Begin<TweenAlpha>(LightStarOne.gameObject, 0.3f);
-            ta2.enabled = true;
-            ta2.from = 1;
-            ta2.to = 0;
+            starOneAlpha = UITweener.Begin<TweenAlpha>(LightStarOne.gameObject, 0.3f);
+            starOneAlpha.enabled = true;
+            starOneAlpha.from = 1;
+            starOneAlpha.to = 0;
             yield return new WaitForSeconds(0.4f);
-            TweenAlpha ta3 = UITweener.Begin<TweenAlpha>(LightStarTwo.gameObject, 0.3f);
-            ta3.enabled = true;
-            ta3.from = 0;
-            ta3.to = 1;
-            TweenRotation tr2 = UITweener.Begin<TweenRotation>(LightStarTwo.gameObject, 0.6f);
-            tr2.enabled = true;
-            tr2.from = new Vector3(0, 0, 0);
-            tr2.to = new Vector3(0, 0, 30);
+            TweenAlpha starTwoAlpha = UITweener.Begin<TweenAlpha>(LightStarTwo.gameObject, 0.3f);
+            starTwoAlpha.enabled = true;
+            starTwoAlpha.from = 0;
+            starTwoAlpha.to = 1;
+            TweenRotation starTwoRotation = UITweener.Begin<TweenRotation>(LightStarTwo.gameObject, 0.6f);
+            starTwoRotation.enabled = true;
+            starTwoRotation.from = new Vector3(0, 0, 0);
+            starTwoRotation.to = new Vector3(0, 0, 30);
             yield return new WaitForSeconds(0.3f);
-            ta3 = UITweener.Begin<TweenAlpha>(LightStarTwo.gameObject, 0.3f);
-            ta3.enabled = true;
-            ta3.from = 1;
-            ta3.to = 0;
+            starTwoAlpha = UITweener.Begin<TweenAlpha>(LightStarTwo.gameObject, 0.3f);
+            starTwoAlpha.enabled = true;
+            starTwoAlpha.from = 1;
+            starTwoAlpha.to = 0;
             yield return new WaitForSeconds(0.3f);
         }
     }
