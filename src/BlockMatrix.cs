@@ -551,9 +551,9 @@ public class BlockMatrix : MonoBehaviour
             if (GameManager.Instance.LevelObj == 1) addScore = 1000;
             else addScore = 2000;
             iTween.ValueTo(gameObject,
-                iTween.Hash("from", barScale, "to", lengthBar - (float)recodeNumObj * (recodeNumObj * 5) / addScore,
+                iTween.Hash("from", barScale, "to", lengthBar - recodeNumObj * (recodeNumObj * 5) / addScore,
                     "time", 0.8f, "onUpdate", "Progressbar"));
-            barScale = lengthBar - (float)recodeNumObj * (recodeNumObj * 5) / addScore;
+            barScale = lengthBar - recodeNumObj * (recodeNumObj * 5) / addScore;
         }
 
         iTween.ValueTo(gameObject,
@@ -825,9 +825,9 @@ public class BlockMatrix : MonoBehaviour
         else
             addScore = 2000;
         // Uncapped target, kept for Returnbarchange.
-        lengthBar = barScale + (float)NumObj * (NumObj * 5) / addScore;
+        lengthBar = barScale + NumObj * (NumObj * 5) / addScore;
 
-        var tempBarScale = float.Parse((barScale + (float)NumObj * (NumObj * 5) / addScore).ToString("#0.0000"));
+        var tempBarScale = float.Parse((barScale + NumObj * (NumObj * 5) / addScore).ToString("#0.0000"));
         if (tempBarScale < 1)
         {
             iTween.ValueTo(gameObject,
@@ -1118,8 +1118,7 @@ public class BlockMatrix : MonoBehaviour
         if (isControlbar)
         {
             delayTimeScore = 0;
-            float _gtBar = 0;
-            _gtBar = float.Parse((barScale + (float)addscore / addScore).ToString("#0.0000"));
+            float _gtBar = float.Parse((barScale + addscore / addScore).ToString("#0.0000"));
             if (_gtBar < 1)
             {
                 iTween.ValueTo(gameObject,

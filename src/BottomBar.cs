@@ -42,7 +42,7 @@ public class BottomBar : MonoBehaviour
     #region Monobehaviour function
     private IEnumerator Start()//Initialization
     {
-        audio.volume = (float)UserData.Instance.Volume;
+        audio.volume = UserData.Instance.Volume;
 
         ButtonUI = this;
         ShowShop = true;

@@ -140,10 +140,10 @@ public class GameManager : MonoBehaviour {
                 - 1000;
             }
             iTween.ValueTo(gameObject,iTween.Hash("from",BlockMatrix.Instance.barScale,
-            "to",(float)barscore / (float)divideScore,
+            "to",(float)barscore / divideScore,
             "time",1,
             "onUpdate","Progressbar"));
-            BlockMatrix.Instance.barScale += (float)barscore / (float)divideScore;
+            BlockMatrix.Instance.barScale += (float)barscore / divideScore;
         }
     }
 
