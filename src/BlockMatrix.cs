@@ -123,7 +123,7 @@ public class BlockMatrix : MonoBehaviour
     private bool ifcolor;
     public UILabel ShowFruitsScore;
     public int RecodeCount;
-    private List<GameObject> FruitsCount;
+    private List<GameObject> SelectedFruits;
     public bool PropsDestroyOnce;
     public List<GameObject> CopyObj = new List<GameObject>();
     private UI2DSprite BeadsBlack;
@@ -1053,15 +1053,15 @@ public class BlockMatrix : MonoBehaviour
                     AppearTime = 0;
                     break;
             }
-            DestroyFruits(false);
+            ShowFruits(false);
             yield return new WaitForSeconds(DisAppearTime);
-            DestroyFruits(true);
+            ShowFruits(true);
             yield return new WaitForSeconds(AppearTime);
         }
         StartCoroutine(delayDestroy(addscore, StartCount));
     }
 
-    private void DestroyFruits(bool ifshow)
+    private void ShowFruits(bool ifshow)
     {
         for (int i = items.GetLength(0) - 1; i >= 0; i--)
             for (int j = items.GetLength(1) - 1; j >= 0; j--)
@@ -1177,7 +1177,7 @@ public class BlockMatrix : MonoBehaviour
                     }
                 }
 
-            FruitsCount = new List<GameObject>();
+            SelectedFruits = new List<GameObject>();
             //根据状态改变元素Sprite
             for (int i = 0; i < items.GetLength(0); i++)
                 for (int j = 0; j < items.GetLength(1); j++)
@@ -1186,7 +1186,7 @@ public class BlockMatrix : MonoBehaviour
                     if (ifDestroy[i, j])
                     {
                         items[i, j].Sprite.spriteName = "click-" + items[i, j].transform.gameObject.tag;
-                        FruitsCount.Add(items[i, j].gameObject);
+                        SelectedFruits.Add(items[i, j].gameObject);
                     }
                     else
                     {
@@ -1194,7 +1194,7 @@ public class BlockMatrix : MonoBehaviour
                     }
                 }
 
-            BlockBounce.Instance.Bounce(FruitsCount);
+            BlockBounce.Instance.Bounce(SelectedFruits);
         }
     }
 
@@ -1219,7 +1219,7 @@ public class BlockMatrix : MonoBehaviour
                     }
                 }
 
-            FruitsCount = new List<GameObject>();
+            SelectedFruits = new List<GameObject>();
 
             //根据状态改变元素Sprite
             for (int i = 0; i < items.GetLength(0); i++)
@@ -1229,7 +1229,7 @@ public class BlockMatrix : MonoBehaviour
                     if (ifDestroy[i, j])
                     {
                         items[i, j].EffectWhiteBox.gameObject.SetActive(true);
-                        FruitsCount.Add(items[i, j].gameObject);
+                        SelectedFruits.Add(items[i, j].gameObject);
                     }
                     else
                     {
@@ -1237,7 +1237,7 @@ public class BlockMatrix : MonoBehaviour
                     }
                 }
 
-            BlockBounce.Instance.Bounce(FruitsCount);
+            BlockBounce.Instance.Bounce(SelectedFruits);
         }
     }
 
